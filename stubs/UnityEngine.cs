@@ -59,8 +59,6 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
 
-        public T GetComponent<T>() where T : Component => gameObject.GetComponent<T>();
-
         internal static void Print(Component component, string effect) => Console.WriteLine(component.name + ": " + effect);
     }
 
