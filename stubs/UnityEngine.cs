@@ -106,13 +106,12 @@ namespace UnityEngine
 
     public struct Vector3
     {
-        public float x, y, z;
+        public float x, y;
 
-        public Vector3(float x, float y, float z = 0f)
+        public Vector3(float x, float y)
         {
             this.x = x;
             this.y = y;
-            this.z = z;
         }
     }
 
