@@ -15,7 +15,7 @@ public static class Program
     static readonly string[][] SceneButtons =
     {
         new[] { "play", "sound", "music" },
-        new[] { "sound_play", "music_play", "resume", "retry", "menu", "next", "back" },
+        new[] { "sound_play", "music_play", "pause", "resume", "retry", "menu", "next", "back" },
     };
 
     public static void Main(string[] args)

@@ -32,6 +32,11 @@ public static class ButtonActionController
         return AfterPress(() => SceneManager.LoadScene(0));
     }
 
+    public static IEnumerator p_pause()
+    {
+        return AfterPress(() => Time.timeScale = 0f);
+    }
+
     public static IEnumerator p_resume()
     {
         return AfterPress(() => { });
@@ -54,7 +59,7 @@ public static class ButtonActionController
 
     /// <summary>
     /// Lets the press animation play in real time, so it also ends while the game is paused, and
-    /// blocks other taps meanwhile. Time runs again afterwards.
+    /// blocks other taps meanwhile. Time runs again afterwards, unless the action stops it.
     /// </summary>
     static IEnumerator AfterPress(Action action)
     {

@@ -142,6 +142,11 @@ public class ButtonController : MonoBehaviour
                     Sound.sound.click();
                     StartCoroutine(ButtonActionController.s_back());
                     break;
+                case PAUSE:
+                    button.GetComponent<Animation>().Play();
+                    Sound.sound.click();
+                    StartCoroutine(ButtonActionController.p_pause());
+                    break;
                 case RESUME:
                     button.GetComponent<Animation>().Play();
                     Sound.sound.click();

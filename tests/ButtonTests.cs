@@ -9,7 +9,7 @@ using Xunit;
 
 public class ButtonTests
 {
-    static readonly string[] Buttons = { "play", "sound", "music", "sound_play", "music_play", "resume", "retry", "menu", "next", "back" };
+    static readonly string[] Buttons = { "play", "sound", "music", "sound_play", "music_play", "pause", "resume", "retry", "menu", "next", "back" };
 
     readonly StringWriter output = new StringWriter();
 
@@ -166,6 +166,19 @@ public class ButtonTests
             .SelectMany(button => { Tap(button); string on = Sprite(button); Tap(button); return new[] { on, Sprite(button) }; })
             .ToArray();
         Assert.Equal(new[] { "s1", "s0", "s3", "s2", "s5", "s4", "s7", "s6" }, seen);
+    }
+
+    [Fact]
+    public void PauseStopsTimeUntilResume()
+    {
+        Open(2);
+        Tap("pause");
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Contains("pause: animation played", output.ToString());
+
+        Tap("resume");
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(2, Active);
     }
 
     [Theory]
