@@ -176,9 +176,9 @@ public class ButtonController : MonoBehaviour
     /// </summary>
     void soundSpriteChange()
     {
-            int a = PlayerPrefs.GetInt(SOUNDSTATE, 0);
+            int soundState = PlayerPrefs.GetInt(SOUNDSTATE, 0);
             
-            if (a == 0)
+            if (soundState == 0)
             {
                 // GameObject.Find sees only active objects, so the button must be active when
                 // tapped.
@@ -191,9 +191,9 @@ public class ButtonController : MonoBehaviour
     }
     void soundSpriteChangePlay()
     {
-        int a = PlayerPrefs.GetInt(SOUNDSTATE, 0);
+        int soundState = PlayerPrefs.GetInt(SOUNDSTATE, 0);
 
-        if (a == 0)
+        if (soundState == 0)
         {
             GameObject.Find(SOUND_PLAY).GetComponent<SpriteRenderer>().sprite = ButtonSprite[5];
         }
@@ -204,9 +204,9 @@ public class ButtonController : MonoBehaviour
     }
     void musicSpriteChange()
     {
-        int a = PlayerPrefs.GetInt(MUSICSTATE, 0);
+        int musicState = PlayerPrefs.GetInt(MUSICSTATE, 0);
         
-        if (a == 0)
+        if (musicState == 0)
         {
             GameObject.Find(MUSIC).GetComponent<SpriteRenderer>().sprite = ButtonSprite[3];
         }
@@ -217,9 +217,9 @@ public class ButtonController : MonoBehaviour
     }
     void musicSpriteChangePlay()
     {
-        int a = PlayerPrefs.GetInt(MUSICSTATE, 0);
+        int musicState = PlayerPrefs.GetInt(MUSICSTATE, 0);
 
-        if (a == 0)
+        if (musicState == 0)
         {
             GameObject.Find(MUSIC_PLAY).GetComponent<SpriteRenderer>().sprite = ButtonSprite[7];
         }
