@@ -174,38 +174,38 @@ public class SoltebexGoogleMobileAds : ScriptableObject
     /// </summary>
     public AdRequest createAdRequest()
     {
-        AdRequest.Builder bannerRequest = new AdRequest.Builder();
+        AdRequest.Builder builder = new AdRequest.Builder();
 
         if (useTesting)
         {
             for (int i = 0; i < testDevices.Length; i++)
             {
-                bannerRequest = bannerRequest.AddTestDevice(testDevices[i]);
+                builder = builder.AddTestDevice(testDevices[i]);
             }
         }
 
         if (useGender)
         {
-            bannerRequest = bannerRequest.SetGender(targetGender);
+            builder = builder.SetGender(targetGender);
         }
 
         if (useBirthday)
         {
             // The three fields must form a real calendar date. Otherwise the DateTime constructor
             // throws and no request is built.
-            bannerRequest = bannerRequest.SetBirthday(new DateTime(targetYear, targetMonth, targetDay));
+            builder = builder.SetBirthday(new DateTime(targetYear, targetMonth, targetDay));
         }
 
         if (useTagForChildern)
         {
-            bannerRequest = bannerRequest.TagForChildDirectedTreatment(isForChildern);
+            builder = builder.TagForChildDirectedTreatment(isForChildern);
         }
 
         if (useKeyword)
         {
             for (int i = 0; i < keywords.Length; i++)
             {
-                bannerRequest = bannerRequest.AddKeyword(keywords[i]);
+                builder = builder.AddKeyword(keywords[i]);
             }
         }
 
@@ -213,11 +213,11 @@ public class SoltebexGoogleMobileAds : ScriptableObject
         {
             for (int i = 0; i < extras.Length; i++)
             {
-                bannerRequest = bannerRequest.AddExtra(extras[i].key, extras[i].value);
+                builder = builder.AddExtra(extras[i].key, extras[i].value);
             }
         }
 
-        return bannerRequest.Build();
+        return builder.Build();
     }
 
     /// <summary>
